@@ -1,0 +1,9 @@
+using Container.Presenters.Interfaces;
+using Container.StaticData;
+using Container.Utils;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Container.HelpControl.SupportTicket
+{
+}

@@ -1,0 +1,13 @@
+using Container.Presenters.Interfaces;
+using Container.StaticData;
+using Container.Utils;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Container.HelpControl
+{
+    /// <summary>
+    /// Picks which message the update-check window shows.
+    /// </summary>
+    public enum UpdateCheckViewWindowMode { NewVersionAvailable, NoNewVersion };
+}

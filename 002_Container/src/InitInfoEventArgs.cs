@@ -1,0 +1,17 @@
+using System;
+
+namespace Container
+{
+	using Settings;
+	
+	/// <summary>
+	/// Initialization information
+	/// </summary>
+	public class InitInfoEventArgs : EventArgs
+	{
+		/// <summary>
+		/// Carries the shared SystemInfo instance to handlers.
+		/// </summary>
+		public SystemInfo Info { get; set; }
+	}
+}

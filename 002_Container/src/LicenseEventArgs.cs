@@ -1,0 +1,9 @@
+using System;
+
+namespace Container
+{
+    public class LicenseEventArgs : EventArgs
+    {
+        public LicenseInfo LicenseInfo { get; set; }
+    }
+}

@@ -1,0 +1,75 @@
+namespace Container
+{
+	using System;
+	using System.Windows.Forms;
+	using Container.Views;
+	using Utils;
+	
+	/// <summary>
+	/// Form which can show custom message box
+	/// </summary>
+	public partial class MessageBox2 : CommonView
+	{
+		string link = string.Empty;
+		
+		public MessageBox2()
+		{
+			this.InitializeComponent();
+			// An empty link area keeps the text added by AddText from acting as a link until
+			// SetLink is called.
+			this.messageLabel.LinkArea = new LinkArea(0, 0);
+		}
+
+		/// <summary>
+		/// Sets the header.
+		/// </summary>
+		/// <param name="text">Text.</param>
+		public void SetHeader(string text)
+		{
+			this.headerLabel.Text = text;
+		}
+
+		/// <summary>
+		/// Adds the text.
+		/// </summary>
+		/// <param name="text">Text.</param>
+		public void AddText(string text)
+		{
+			this.messageLabel.Text += text;
+		}
+
+		/// <summary>
+		/// Sets the link.
+		/// </summary>
+		/// <param name="link">Link.</param>
+		public void SetLink(string link)
+		{
+			// The link range starts at the current text length, so SetLink must follow AddText.
+			// For example, "See " (4 chars) followed by a 10-char link gives LinkArea(4, 10). Only
+			// the last link is kept for clicking.
+			this.messageLabel.LinkArea = new LinkArea(this.messageLabel.Text.Length, link.Length);
+			this.messageLabel.Text += link;
+			this.link = link;
+		}
+
+		/// <summary>
+		/// Handles ok button click
+		/// </summary>
+		/// <param name="sender">Object, which raised an event.</param>
+		/// <param name="e">Event arguments.</param>
+		void okButton_Click(object sender, EventArgs e)
+		{
+			this.Close();
+		}
+
+		/// <summary>
+		/// Handles message label link clicking.
+		/// </summary>
+		/// <param name="sender">Object, which raised an event.</param>
+		/// <param name="e">Event arguments.</param>
+		void messageLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+		{
+			Utils.WebLinksOpener.OpenLink(this.link);
+		}
+	}
+}

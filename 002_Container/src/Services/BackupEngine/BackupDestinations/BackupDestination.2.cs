@@ -1,0 +1,3 @@
+namespace Container.Services.BackupEngine.BackupDestinations
+{
+}

@@ -1,0 +1,5 @@
+using Utils;
+
+namespace Container.Services.Config
+{
+}

@@ -1,0 +1,5 @@
+using Container.Services.Config;
+
+namespace Container.StaticData
+{
+}

@@ -1,0 +1,7 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+using Utils;
+
+namespace Container.StatusControl
+{
+}

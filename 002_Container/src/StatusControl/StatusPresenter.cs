@@ -1,0 +1,8 @@
+using Container.Services.Config;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Utils;
+
+namespace Container.StatusControl
+{
+}
