@@ -2,7 +2,6 @@ using System;
 
 namespace Container
 {
-	using Settings;
 	
 	/// <summary>
 	/// Initialization information

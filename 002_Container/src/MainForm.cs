@@ -7,7 +7,6 @@ namespace Container
 	using System;
 	using System.Windows.Forms;
 	using Utils;
-	using Settings;
 
 	/// <summary>
 	/// Main application form.

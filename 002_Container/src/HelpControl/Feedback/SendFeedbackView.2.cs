@@ -1,6 +1,5 @@
 using Container.Presenters.Interfaces;
 using Container.StaticData;
-using Container.Utils;
 using System.ComponentModel;
 using System.Windows.Forms;
 

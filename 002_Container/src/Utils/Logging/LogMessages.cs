@@ -1,4 +1,4 @@
-namespace Container.Utils.Logging
+namespace Utils.Logging
 {
     /// <summary>
     /// Fixed identifiers for log entries.

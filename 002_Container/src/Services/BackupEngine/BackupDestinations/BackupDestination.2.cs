@@ -1,3 +1,0 @@
-namespace Container.Services.BackupEngine.BackupDestinations
-{
-}
