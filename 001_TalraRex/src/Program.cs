@@ -37,7 +37,7 @@ namespace TalraRex
                     // Created before the backup engine, which receives it as its config.
                     e.Info.Config = ConfigCreator.CreateConfigProps(typeof(TalraRexConfigProps));
                     // The temporary directory is prepared here, once each time this handler runs.
-                    e.Info.BackupController = new SlackBackupEngine(null, e.Info.Config, e.Info.StaticData.PrepareTemporaryDirectory());
+                    e.Info.BackupController = new SlackBackupEngine(new CustomBackupExceptionDetector(), e.Info.Config, e.Info.StaticData.PrepareTemporaryDirectory());
                     e.Info.Args = args;
                     e.Info.BalloonTitle = APPNAME;
                     e.Info.BalloonStillRunningText = APPNAME + " is still running!";
