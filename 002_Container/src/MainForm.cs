@@ -95,9 +95,9 @@ namespace Container
 			this.versionChecker.VersionChecked += this.newVersionChecker_VersionChecked;
 
 			// Set appearance. (Image, titles etc).
-			this.notifyIcon.Icon = Container.Properties.Resources.ObladexForEvernote;
+			this.notifyIcon.Icon = global::Container.Properties.Resources.ObladexForEvernote;
 			this.notifyIcon.Text = sysInfo.BalloonTitle;
-			this.Icon = Container.Properties.Resources.ObladexForEvernote;
+			this.Icon = global::Container.Properties.Resources.ObladexForEvernote;
 
 			this.Text = sysInfo.MainFormText;
 

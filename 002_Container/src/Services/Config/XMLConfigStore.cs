@@ -25,7 +25,7 @@ namespace Container.Services.Config
             this.serializer = new DataContractSerializer(configType);
             this.FileName = Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-                Assembly.GetEntryAssembly().GetName().Name,
+                (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Name,
                 ConfigFileName);
         }
 

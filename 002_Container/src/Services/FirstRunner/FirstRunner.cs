@@ -40,7 +40,7 @@ namespace Container.Services.FirstRunner
             {
                 string path = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
-                    Assembly.GetEntryAssembly().GetName().Name + " Backup");
+                    (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Name + " Backup");
                 this.configProps.BackupDestinations.Add(new LocalBackupDestination(
                     new BackupDestinationIDProvider(this.configProps.BackupDestinations).GetNewBackupDestinationID(),
                     path,
