@@ -254,8 +254,8 @@ namespace Container.Services.BackupEngine
 
                         List<LocalDataSyncCommand> localDataSyncCommands = await MakeBackupAsync();
 
-                        // Both the local and the relative names are lowercased before any
-                        // destination sees them.
+                        // The relative names are lowercased before any destination sees them;
+                        // the local names stay as they are, as file names may be case-sensitive.
                         List<RemoteDataSyncCommand> relativeDataSyncCommands =
                             ConvertLocalDataSyncCommandsToRemote(ReferenceLocalBackupDestination.FullPath, localDataSyncCommands);
 
@@ -398,7 +398,7 @@ namespace Container.Services.BackupEngine
             foreach (LocalDataSyncCommand localDataSyncCommand in localDataSyncCommands)
             {
                 remoteDataSyncCommands.Add(new RemoteDataSyncCommand(
-                    DirectoryUtils.NormalizePath(localDataSyncCommand.LocalFileName).ToLower(),
+                    DirectoryUtils.NormalizePath(localDataSyncCommand.LocalFileName),
                     DirectoryUtils.GetRelativeFileName(localPath, localDataSyncCommand.LocalFileName).ToLower(),
                     localDataSyncCommand.Operation));
             }
