@@ -1,0 +1,199 @@
+namespace TalraRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Diagnostics;
+    using System.IO;
+    using System.IO.Compression;
+    using System.Linq;
+    using System.Threading.Tasks;
+    using Container.Services.BackupEngine.BackupDestinations;
+    using Container.StatusControl;
+    using Newtonsoft.Json.Linq;
+    using TalraRex.Config;
+    using Xunit;
+
+    /// <summary>
+    /// Job 7: the Slack backup through SlackBackupEngine against the Slack stand-in server
+    /// (stubs/slack_standin.py with stubs/slack_workspace.json) and the stand-in browser
+    /// (stubs/browser/xdg-open, first on PATH).
+    /// </summary>
+    public class SlackTests : IDisposable
+    {
+        private readonly string stubs;
+
+        private readonly string workDirectory;
+
+        private readonly string browserLog;
+
+        private readonly Process standIn;
+
+        private readonly JObject workspace;
+
+        public SlackTests()
+        {
+            this.stubs = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(this.stubs, "stubs", "slack_standin.py")))
+            {
+                this.stubs = Path.GetDirectoryName(this.stubs.TrimEnd(Path.DirectorySeparatorChar));
+            }
+
+            this.stubs = Path.Combine(this.stubs, "stubs");
+            string dataFile = Path.Combine(this.stubs, "slack_workspace.json");
+            this.workspace = JObject.Parse(File.ReadAllText(dataFile));
+
+            this.workDirectory = Path.Combine(Path.GetTempPath(), "slacktests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(this.workDirectory);
+            this.browserLog = Path.Combine(this.workDirectory, "browser.log");
+
+            this.standIn = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(this.stubs, "slack_standin.py") + "\" \"" + dataFile + "\" 0")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            });
+            this.standIn.BeginErrorReadLine();
+            // "listening on http://localhost:PORT"
+            string slackUrl = this.standIn.StandardOutput.ReadLine().Split(' ').Last();
+
+            Environment.SetEnvironmentVariable("SLACK_URL", slackUrl);
+            Environment.SetEnvironmentVariable("STANDIN_BROWSER_LOG", this.browserLog);
+            string browser = Path.Combine(this.stubs, "browser");
+            string path = Environment.GetEnvironmentVariable("PATH");
+            if (!path.StartsWith(browser + Path.PathSeparator))
+            {
+                Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + path);
+            }
+        }
+
+        public void Dispose()
+        {
+            this.standIn.Kill();
+            Directory.Delete(this.workDirectory, true);
+        }
+
+        [Fact]
+        public async Task BackupSignsInThroughBrowserZipsWorkspaceAndSyncsZipToSecondDestination()
+        {
+            TalraRexConfigProps config = await this.RunBackupAsync(string.Empty);
+
+            Assert.Single(this.BrowserOpened());
+            Assert.StartsWith("xoxp-", config.AccessToken);
+
+            string zip = Assert.Single(Directory.GetFileSystemEntries(Path.Combine(this.workDirectory, "first")));
+            Assert.StartsWith("Acme_", Path.GetFileName(zip));
+            Assert.EndsWith(".zip", zip);
+            string synced = Assert.Single(Directory.GetFiles(Path.Combine(this.workDirectory, "second")));
+            Assert.Equal(Path.GetFileName(zip).ToLower(), Path.GetFileName(synced));
+            Assert.Equal(File.ReadAllBytes(zip), File.ReadAllBytes(synced));
+
+            this.AssertZipHoldsWorkspace(zip);
+        }
+
+        [Fact]
+        public async Task BackupReusesSavedTokenWithoutSignIn()
+        {
+            TalraRexConfigProps config = await this.RunBackupAsync("xoxp-standin-saved");
+
+            Assert.Empty(this.BrowserOpened());
+            Assert.Equal("xoxp-standin-saved", config.AccessToken);
+            Assert.Single(Directory.GetFiles(Path.Combine(this.workDirectory, "first"), "Acme_*.zip"));
+        }
+
+        [Fact]
+        public async Task SavedTokenMissingScopeLeadsToOneNewSignInAndCompleteBackup()
+        {
+            TalraRexConfigProps config = await this.RunBackupAsync("xoxp-standin-no-im-history");
+
+            Assert.Single(this.BrowserOpened());
+            Assert.StartsWith("xoxp-", config.AccessToken);
+            Assert.NotEqual("xoxp-standin-no-im-history", config.AccessToken);
+            this.AssertZipHoldsWorkspace(Assert.Single(Directory.GetFiles(Path.Combine(this.workDirectory, "first"), "*.zip")));
+        }
+
+        /// <summary>
+        /// One backup run with two local destinations, "first" and "second", in the work folder.
+        /// </summary>
+        private async Task<TalraRexConfigProps> RunBackupAsync(string savedToken)
+        {
+            var config = new TalraRexConfigProps();
+            config.AccessToken = savedToken;
+            config.BackupPeriod = TimeSpan.FromDays(1);
+            config.BackupDestinations = new ObservableCollection<IBackupDestination>
+            {
+                new LocalBackupDestination(1, Path.Combine(this.workDirectory, "first"), "first", true),
+                new LocalBackupDestination(2, Path.Combine(this.workDirectory, "second"), "second", true),
+            };
+
+            var engine = new SlackBackupEngine(null, config, Path.Combine(this.workDirectory, "temp"));
+            engine.SetStatusModel(new StatusModel(engine, config));
+            await engine.RunBackupAsync();
+
+            return config;
+        }
+
+        private string[] BrowserOpened()
+        {
+            return File.Exists(this.browserLog) ? File.ReadAllLines(this.browserLog) : new string[0];
+        }
+
+        /// <summary>
+        /// The zip holds users.json, channels.json and, for every channel, private channel and
+        /// direct-message conversation of the workspace, one file per local day of its messages,
+        /// oldest first, with Slack's time stamps.
+        /// </summary>
+        private void AssertZipHoldsWorkspace(string zip)
+        {
+            var expected = new Dictionary<string, List<string>>();
+            Action<string, JToken> addMessages = (folder, channel) =>
+            {
+                foreach (var message in channel["messages"].OrderBy(m => decimal.Parse((string)m["ts"], System.Globalization.CultureInfo.InvariantCulture)))
+                {
+                    DateTime day = DateTimeOffset.FromUnixTimeSeconds(long.Parse(((string)message["ts"]).Split('.')[0])).LocalDateTime;
+                    string file = folder + "/" + day.ToString("yyyy-MM-dd") + ".json";
+                    if (!expected.ContainsKey(file))
+                    {
+                        expected[file] = new List<string>();
+                    }
+
+                    expected[file].Add((string)message["ts"] + " " + (string)message["text"]);
+                }
+            };
+            foreach (var channel in this.workspace["channels"])
+            {
+                addMessages((string)channel["name"], channel);
+            }
+
+            foreach (var group in this.workspace["groups"])
+            {
+                addMessages("_privatechannels/" + (string)group["name"], group);
+            }
+
+            foreach (var im in this.workspace["ims"])
+            {
+                string name = (string)this.workspace["users"].First(u => (string)u["id"] == (string)im["user"])["name"];
+                addMessages("_conversations/" + name + " " + (string)im["user"], im);
+            }
+
+            using (ZipArchive archive = ZipFile.OpenRead(zip))
+            {
+                Dictionary<string, string> entries = archive.Entries.ToDictionary(
+                    e => e.FullName.Replace('\\', '/'),
+                    e => new StreamReader(e.Open()).ReadToEnd());
+
+                Assert.Equal(
+                    expected.Keys.Concat(new[] { "users.json", "channels.json", "_privatechannels/channels.json", "_conversations/conversations.json" }).OrderBy(n => n),
+                    entries.Keys.OrderBy(n => n));
+                foreach (var file in expected)
+                {
+                    Assert.Equal(file.Value, JArray.Parse(entries[file.Key]).Select(m => (string)m["ts"] + " " + (string)m["text"]));
+                }
+
+                Assert.Equal(
+                    this.workspace["users"].Select(u => (string)u["name"]),
+                    JArray.Parse(entries["users.json"]).Select(u => (string)u["name"]));
+            }
+        }
+    }
+}
