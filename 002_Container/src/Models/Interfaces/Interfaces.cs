@@ -20,6 +20,13 @@ namespace Container.Models.Interfaces
     }
 
     /// <summary>
+    /// Both sides of the add-local model; the host keeps it and hands out the narrower views.
+    /// </summary>
+    public interface IAddLocalBackupDestinationModel : IAddLocalBackupDestinationModelIn, IAddLocalBackupDestinationModelOut
+    {
+    }
+
+    /// <summary>
     /// What the add-local presenter may call; it never edits the collection directly.
     /// </summary>
     public interface IAddLocalBackupDestinationModelOut
@@ -41,6 +48,28 @@ namespace Container.Models.Interfaces
         string GetDropboxFixedPath();
         string GetDropboxChangeablePath();
         string GetDefaultName();
+    }
+
+    /// <summary>
+    /// Host side of the add-Dropbox model; the model adds to the config itself, so nothing is
+    /// relayed.
+    /// </summary>
+    public interface IAddDropboxBackupDestinationModelIn
+    {
+    }
+
+    /// <summary>
+    /// Both sides of the add-Dropbox model, as the presenter takes it.
+    /// </summary>
+    public interface IAddDropboxBackupDestinationModel : IAddDropboxBackupDestinationModelIn, IAddDropboxBackupDestinationModelOut
+    {
+    }
+
+    /// <summary>
+    /// Both sides of the destinations model; the host keeps it and hands out the narrower views.
+    /// </summary>
+    public interface IBackupDestinationsModel : IBackupDestinationsModelIn, IBackupDestinationsModelOut
+    {
     }
 
     /// <summary>
@@ -70,6 +99,14 @@ namespace Container.Models.Interfaces
     {
         void ChangeBackupPeriod(TimeSpan newBackupPeriod);
         event Action<TimeSpan> BackupPeriodChanged;
+    }
+    /// <summary>
+    /// Host side: a period changed elsewhere is reported in and raised as BackupPeriodMod.
+    /// </summary>
+    public interface ISettingsModelIn
+    {
+        void BackupPeriodModified(TimeSpan backupPeriod);
+        event Action<TimeSpan> BackupPeriodMod;
     }
     public interface ISettingsModelOut
     {

@@ -72,6 +72,14 @@ namespace Container.Views.Interfaces
         void ShowView(bool isDialog = true);
     }
 
+    /// <summary>
+    /// A product's own settings control, hosted by the settings view in its custom group box; the
+    /// implementation must be a Control.
+    /// </summary>
+    public interface ICustomSettingsView
+    {
+    }
+
     public interface IDockable
     {
         void SetDockStyle(DockStyle docStyle);
