@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Container;
+using Container.Models;
+using Container.Presenters;
+using Container.Services.BackupEngine;
+using Container.Services.BackupEngine.BackupDestinations;
+using Container.Services.Config;
+using Container.StatusControl;
+using Container.Views;
+using TalraRex.Config;
+using Xunit;
+
+namespace TalraRex.Tests
+{
+    /// <summary>
+    /// Status tab with the backup schedule, and the settings tab (forms: run under xvfb-run on Mono).
+    /// </summary>
+    public class TabsTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "TabsTests-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// Writes one 100-byte file per run into the reference folder, or throws the given exception.
+        /// </summary>
+        private class OneFileEngine : BackupEngine
+        {
+            private readonly Exception failure;
+
+            public OneFileEngine(IConfigProps config, string temporaryDirectory, Exception failure)
+                : base(new CustomBackupExceptionDetector(), config, temporaryDirectory)
+            {
+                this.failure = failure;
+            }
+
+            protected override Task<List<LocalDataSyncCommand>> MakeBackupAsync()
+            {
+                if (this.failure != null)
+                {
+                    throw this.failure;
+                }
+                File.WriteAllBytes(Path.Combine(this.ReferenceLocalBackupDestination.FullPath, Guid.NewGuid() + ".json"), new byte[100]);
+                return Task.FromResult(new List<LocalDataSyncCommand>());
+            }
+        }
+
+        private TalraRexConfigProps NewConfig()
+        {
+            return new TalraRexConfigProps
+            {
+                BackupPeriod = TimeSpan.FromDays(3),
+                BackupDestinations = new ObservableCollection<IBackupDestination> { new LocalBackupDestination(1, Path.Combine(this.dir, "local"), "Local", true) },
+            };
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(this.dir))
+            {
+                Directory.Delete(this.dir, true);
+            }
+        }
+
+        [Fact]
+        public async Task SuccessfulRunsKeepScheduleAndSizesInConfig()
+        {
+            var config = this.NewConfig();
+            var engine = new OneFileEngine(config, Path.Combine(this.dir, "tmp"), null);
+            var model = new StatusModel(engine, config);
+            engine.SetStatusModel(model);
+            Assert.True(model.NextBackupAt < DateTime.Now, "a new user's first backup is due at once");
+
+            await engine.RunBackupAsync();
+            await engine.RunBackupAsync();
+
+            Assert.Equal(config.LastBackupAt.Value + TimeSpan.FromDays(3), config.NextBackupAt.Value);
+            Assert.Equal(100L, config.BackedBytesOnTheLastRun);
+            Assert.Equal(200L, config.TotalBytesCompleted);
+            Assert.Equal(SystemStatusText.SystemStatus.Running, model.SystemStatus.Status);
+        }
+
+        [Fact]
+        public async Task FailedRunIsRetriedAMinuteLaterWithFriendlyMessage()
+        {
+            var config = this.NewConfig();
+            var engine = new OneFileEngine(config, Path.Combine(this.dir, "tmp"), new NoBrowserInputException("no input"));
+            var model = new StatusModel(engine, config);
+            engine.SetStatusModel(model);
+
+            DateTime before = DateTime.Now;
+            await engine.RunBackupAsync();
+
+            Assert.InRange(config.NextBackupAt.Value, before.AddMinutes(1), DateTime.Now.AddMinutes(1));
+            Assert.Null(config.LastBackupAt);
+            Assert.Equal("Error: Please input your credentials on opened web page.", model.SystemStatus.Text);
+        }
+
+        [Fact]
+        public void SettingsTabShowsSavedPeriodAndSavesNewChoice()
+        {
+            var config = this.NewConfig();
+            var settingsModel = new SettingsModel(new SystemInfo { Config = config });
+            settingsModel.BackupPeriodChanged += ts => config.BackupPeriod = ts;
+            var view = new SettingsView();
+            new SettingsPresenter(settingsModel, view, null, null);
+            var periods = view.splitContainer1.Panel1.Controls.OfType<ComboBox>().Single();
+
+            Assert.Equal("3 days", periods.SelectedItem);
+            periods.SelectedItem = "1 month";
+
+            Assert.Equal(TimeSpan.FromDays(30), config.BackupPeriod);
+        }
+
+        [Fact]
+        public void LocalDestinationOkNeedsNameAndRootedPath()
+        {
+            var view = new AddLocalBackupDestinationView();
+            Control ok = view.Controls["okButton"];
+
+            view.Controls["localDestinationTextBox"].Text = this.dir;
+            Assert.False(ok.Enabled);
+            view.Controls["backupDestinationNameTextBox"].Text = "Local";
+            Assert.True(ok.Enabled);
+
+            var relative = new AddLocalBackupDestinationView();
+            relative.Controls["backupDestinationNameTextBox"].Text = "Local";
+            relative.Controls["localDestinationTextBox"].Text = "backup";
+            Assert.False(relative.Controls["okButton"].Enabled);
+        }
+    }
+}
