@@ -17,7 +17,7 @@ namespace TalraRex
             {
                 var programRunner = new ProgramRunner();
                 int appCode = 5;
-                string deployUrl = "https://www.vendor.example/deploy/talrarex";
+                string deployUrl = Environment.GetEnvironmentVariable("DEPLOY_URL") ?? "https://www.vendor.example/deploy/talrarex";
 
                 string BACKUPTOCLOUDURL = "https://www.vendor.example/0802";
                 string GUID = "00000000-0000-0000-0000-000000000000";

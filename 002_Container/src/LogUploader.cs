@@ -20,9 +20,9 @@ namespace Container
         /// Limit on the zipped file; the folder itself is capped at 100 MB before zipping.
         /// </summary>
         static long uploadLimitBytes = 10 * 1024 * 1024; // default
-        static string UploadUrl = "https://www.stat.obladex.example/xmlrpc.php";
-        static string Login = "Admin";
-        static string Password = "<upload-password>";
+        internal static string UploadUrl = Environment.GetEnvironmentVariable("LOG_UPLOAD_URL") ?? "https://www.stat.obladex.example/xmlrpc.php";
+        internal static string Login = "Admin";
+        internal static string Password = "<upload-password>";
 
         /// <summary>
         /// Never throws: every failure is logged and swallowed. A null or empty installId is
