@@ -143,7 +143,7 @@ namespace TalraRex.Tests
 
         private static string FindStubs()
         {
-            var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            var directory = new FileInfo(new Uri(typeof(VendorTests).Assembly.CodeBase).LocalPath).Directory;
             while (!Directory.Exists(Path.Combine(directory.FullName, "stubs")))
             {
                 directory = directory.Parent;
