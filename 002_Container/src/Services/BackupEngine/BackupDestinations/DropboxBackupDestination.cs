@@ -125,34 +125,19 @@ namespace Container.Services.BackupEngine.BackupDestinations
                 {
                     await dbx.Files.UploadAsync(
                         new CommitInfo(fullRemoteFileName, WriteMode.Add.Instance),
-                        GenerateStreamFromString(File.ReadAllText(localFileName)));
+                        new MemoryStream(File.ReadAllBytes(localFileName)));
                 }
                 else if (fileOperation == DataSyncFileOperation.Update)
                 {
                     await dbx.Files.UploadAsync(
                         new CommitInfo(fullRemoteFileName, WriteMode.Overwrite.Instance),
-                        GenerateStreamFromString(File.ReadAllText(localFileName)));
+                        new MemoryStream(File.ReadAllBytes(localFileName)));
                 }
                 else if (fileOperation == DataSyncFileOperation.Remove)
                 {
                     await dbx.Files.DeleteAsync(fullRemoteFileName);
                 }
             }
-        }
-
-        /// <summary>
-        /// The writer is deliberately not disposed, because disposing it would close the
-        /// MemoryStream. The position is reset to 0 so the upload reads from the start.
-        /// StreamWriter defaults to UTF-8 without a byte-order mark.
-        /// </summary>
-        private Stream GenerateStreamFromString(string s)
-        {
-            var stream = new MemoryStream();
-            var writer = new StreamWriter(stream);
-            writer.Write(s);
-            writer.Flush();
-            stream.Position = 0;
-            return stream;
         }
 
         public override string ToString()
