@@ -56,7 +56,7 @@ namespace Container.HelpControl
             // 
             this.logoPictureBox.Location = new System.Drawing.Point(8, 8);
             this.logoPictureBox.Name = "logoPictureBox";
-            this.logoPictureBox.Size = new System.Drawing.Size(64, 64);
+            this.logoPictureBox.Size = new System.Drawing.Size(48, 48);
             this.logoPictureBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
             this.logoPictureBox.TabIndex = 0;
             this.logoPictureBox.TabStop = false;
@@ -64,7 +64,7 @@ namespace Container.HelpControl
             // copyrightLabel
             // 
             this.copyrightLabel.AutoSize = true;
-            this.copyrightLabel.Location = new System.Drawing.Point(84, 8);
+            this.copyrightLabel.Location = new System.Drawing.Point(64, 8);
             this.copyrightLabel.Name = "copyrightLabel";
             this.copyrightLabel.Size = new System.Drawing.Size(35, 13);
             this.copyrightLabel.TabIndex = 1;
@@ -73,7 +73,7 @@ namespace Container.HelpControl
             // websiteLinkLabel
             // 
             this.websiteLinkLabel.AutoSize = true;
-            this.websiteLinkLabel.Location = new System.Drawing.Point(84, 28);
+            this.websiteLinkLabel.Location = new System.Drawing.Point(64, 28);
             this.websiteLinkLabel.Name = "websiteLinkLabel";
             this.websiteLinkLabel.Size = new System.Drawing.Size(55, 13);
             this.websiteLinkLabel.TabIndex = 2;
@@ -84,7 +84,7 @@ namespace Container.HelpControl
             // versionLabel
             // 
             this.versionLabel.AutoSize = true;
-            this.versionLabel.Location = new System.Drawing.Point(84, 48);
+            this.versionLabel.Location = new System.Drawing.Point(64, 48);
             this.versionLabel.Name = "versionLabel";
             this.versionLabel.Size = new System.Drawing.Size(35, 13);
             this.versionLabel.TabIndex = 3;
@@ -93,7 +93,7 @@ namespace Container.HelpControl
             // licenseLabel
             // 
             this.licenseLabel.AutoSize = true;
-            this.licenseLabel.Location = new System.Drawing.Point(84, 68);
+            this.licenseLabel.Location = new System.Drawing.Point(64, 68);
             this.licenseLabel.Name = "licenseLabel";
             this.licenseLabel.Size = new System.Drawing.Size(35, 13);
             this.licenseLabel.TabIndex = 4;
@@ -102,7 +102,7 @@ namespace Container.HelpControl
             // onlineKBLinkLabel
             // 
             this.onlineKBLinkLabel.AutoSize = true;
-            this.onlineKBLinkLabel.Location = new System.Drawing.Point(84, 88);
+            this.onlineKBLinkLabel.Location = new System.Drawing.Point(64, 88);
             this.onlineKBLinkLabel.Name = "onlineKBLinkLabel";
             this.onlineKBLinkLabel.Size = new System.Drawing.Size(55, 13);
             this.onlineKBLinkLabel.TabIndex = 5;
@@ -112,9 +112,9 @@ namespace Container.HelpControl
             // 
             // checkVersionButton
             // 
-            this.checkVersionButton.Location = new System.Drawing.Point(84, 116);
+            this.checkVersionButton.Location = new System.Drawing.Point(64, 116);
             this.checkVersionButton.Name = "checkVersionButton";
-            this.checkVersionButton.Size = new System.Drawing.Size(150, 23);
+            this.checkVersionButton.Size = new System.Drawing.Size(140, 23);
             this.checkVersionButton.TabIndex = 6;
             this.checkVersionButton.Text = "Check for new version";
             this.checkVersionButton.UseVisualStyleBackColor = true;
@@ -122,9 +122,9 @@ namespace Container.HelpControl
             // 
             // inputLicenseButton
             // 
-            this.inputLicenseButton.Location = new System.Drawing.Point(240, 116);
+            this.inputLicenseButton.Location = new System.Drawing.Point(210, 116);
             this.inputLicenseButton.Name = "inputLicenseButton";
-            this.inputLicenseButton.Size = new System.Drawing.Size(150, 23);
+            this.inputLicenseButton.Size = new System.Drawing.Size(140, 23);
             this.inputLicenseButton.TabIndex = 7;
             this.inputLicenseButton.Text = "button2";
             this.inputLicenseButton.UseVisualStyleBackColor = true;
@@ -132,9 +132,9 @@ namespace Container.HelpControl
             // 
             // provideFeedbackButton
             // 
-            this.provideFeedbackButton.Location = new System.Drawing.Point(84, 145);
+            this.provideFeedbackButton.Location = new System.Drawing.Point(64, 145);
             this.provideFeedbackButton.Name = "provideFeedbackButton";
-            this.provideFeedbackButton.Size = new System.Drawing.Size(150, 23);
+            this.provideFeedbackButton.Size = new System.Drawing.Size(140, 23);
             this.provideFeedbackButton.TabIndex = 8;
             this.provideFeedbackButton.Text = "Send feedback...";
             this.provideFeedbackButton.UseVisualStyleBackColor = true;
@@ -142,9 +142,9 @@ namespace Container.HelpControl
             // 
             // createSupportTicketButton
             // 
-            this.createSupportTicketButton.Location = new System.Drawing.Point(240, 145);
+            this.createSupportTicketButton.Location = new System.Drawing.Point(210, 145);
             this.createSupportTicketButton.Name = "createSupportTicketButton";
-            this.createSupportTicketButton.Size = new System.Drawing.Size(150, 23);
+            this.createSupportTicketButton.Size = new System.Drawing.Size(140, 23);
             this.createSupportTicketButton.TabIndex = 9;
             this.createSupportTicketButton.Text = "Create support ticket...";
             this.createSupportTicketButton.UseVisualStyleBackColor = true;
