@@ -20,24 +20,30 @@ namespace TalraRex.Tests
     /// </summary>
     public class HelpTests
     {
+        /// <summary>
+        /// The presenter is left out: it shows the entry assembly's version, which the test runner's
+        /// domain does not have.
+        /// </summary>
         [Fact]
-        public void HelpShowsTheTrialStartedByTheFirstCheck()
+        public void HelpModelKeepsTheTrialStartedByTheFirstCheck()
         {
             SystemInfo sysInfo = new SystemInfo { Config = new ConfigProps() };
             LicenseController licenseController = new LicenseController(sysInfo);
             HelpModel model = new HelpModel(sysInfo, null, null);
-            FakeHelpView view = new FakeHelpView();
-            new HelpPresenter(model, view, null, null, licenseController, sysInfo);
+            ManualResetEventSlim licenseChanged = new ManualResetEventSlim();
+            model.LicenseChanged += () => licenseChanged.Set();
             licenseController.ProcessingAllowed += model.licenseController_ProcessingAllowed;
             licenseController.ProcessingDisallowed += model.licenseController_ProcessingDisallowed;
 
+            DateTime firstCheck = DateTime.Now;
             licenseController.StartChecking();
-            bool shown = view.LicenseShown.Wait(10000);
+            bool changed = licenseChanged.Wait(10000);
             licenseController.StopChecking();
 
-            Assert.True(shown);
-            Assert.Equal("License: Trial, valid until " + DateTime.Now.AddDays(30).ToShortDateString(), view.LicenseText);
-            Assert.True(view.LicenseValid);
+            Assert.True(changed);
+            Assert.Equal(LicenseController.LicenseType.Trial, model.LicenseType);
+            Assert.True(model.IsLicenseValid);
+            Assert.InRange(model.LicenseExpireDateTime, firstCheck.AddDays(30), DateTime.Now.AddDays(30));
         }
 
         [Fact]
@@ -117,29 +123,6 @@ namespace TalraRex.Tests
             {
                 LogUploader.UploadUrl = uploadUrl;
             }
-        }
-
-        private class FakeHelpView : IHelpView
-        {
-            public event Action CreateSupportTicket;
-            public event Action ProvideFeedback;
-            public event Action InputLicense;
-            public event Func<Task> CheckVersion;
-            public event Action OpenOnlineKB;
-            public event Action OpenWebsiteLink;
-
-            public string LicenseText;
-            public bool LicenseValid;
-            public ManualResetEventSlim LicenseShown = new ManualResetEventSlim();
-
-            public void SetCopyrightText(string appName) { }
-            public void SetWebsiteLink(string text) { }
-            public void SetVersionText(string text) { }
-            public void SetLicenseText(string text) { this.LicenseText = text; }
-            public void SetOnlineKBText(string text) { }
-            public void SetLicenseValidity(bool isValid) { this.LicenseValid = isValid; this.LicenseShown.Set(); }
-            public void SetLogo(Bitmap bitmap) { }
-            public void SetInputLicenseKeyButtonText(string text) { }
         }
 
         private class FakeInputLicenseView : IInputLicenseView
