@@ -33,7 +33,7 @@ namespace TalraRex.Tests
 
         public SlackTests()
         {
-            this.stubs = AppDomain.CurrentDomain.BaseDirectory;
+            this.stubs = Path.GetDirectoryName(new Uri(typeof(SlackTests).Assembly.CodeBase).LocalPath);
             while (!File.Exists(Path.Combine(this.stubs, "stubs", "slack_standin.py")))
             {
                 this.stubs = Path.GetDirectoryName(this.stubs.TrimEnd(Path.DirectorySeparatorChar));

@@ -95,19 +95,19 @@ namespace Container.Views
 
         private void cancelButton_Click(object sender, EventArgs e)
         {
-            this.Hide();
+            this.Close();
         }
 
         private void localButton_Click(object sender, EventArgs e)
         {
             BackupDestinationTypeSelected?.Invoke(BackupDestinationType.Local);
-            this.Hide();
+            this.Close();
         }
 
         private void dropboxButton_Click(object sender, EventArgs e)
         {
             BackupDestinationTypeSelected?.Invoke(BackupDestinationType.Dropbox);
-            this.Hide();
+            this.Close();
         }
 
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

@@ -81,15 +81,15 @@ namespace Container.Views
                     {
                         if (this.BackupDestinationConfigured != null)
                             this.BackupDestinationConfigured(new DropboxBackupDestinationParams(this.backupDestinationNameTextBox.Text, this.GetFullDropboxPath()));
-                        // Hidden, not closed, so the same instance is reused by the next ShowView.
-                        base.Hide();
+                        // Closing a modal dialog keeps it, so the same instance is reused by the next ShowView.
+                        base.Close();
                     }
                 }
                 else
                 {
                     if (this.BackupDestinationConfigured != null)
                         this.BackupDestinationConfigured(new DropboxBackupDestinationParams(this.backupDestinationNameTextBox.Text, this.GetFullDropboxPath()));
-                    base.Hide();
+                    base.Close();
                 }
             };
 
@@ -103,7 +103,7 @@ namespace Container.Views
 
             this.cancelButton.Click += (o, e) =>
                 {
-                    base.Hide();
+                    base.Close();
                 };
 
             // Required: CommonView.ShowView throws until this is true.

@@ -30,8 +30,11 @@ namespace Container.Views
 
             this.FormClosing += (o, e) =>
             {
-                e.Cancel = true;
-                this.Hide();
+                if (!this.Modal)
+                {
+                    e.Cancel = true;
+                    this.Hide();
+                }
             };
         }
 
@@ -70,13 +73,13 @@ namespace Container.Views
                 if (await args.Result)
                 {
                     BackupDestinationConfigured?.Invoke(this.backupDestinationNameTextBox.Text, this.localDestinationTextBox.Text);
-                    this.Hide();
+                    this.Close();
                 }
             }
             else
             {
                 BackupDestinationConfigured?.Invoke(this.backupDestinationNameTextBox.Text, this.localDestinationTextBox.Text);
-                this.Hide();
+                this.Close();
             }
         }
 

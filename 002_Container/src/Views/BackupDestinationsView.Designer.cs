@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Windows.Forms;
 using Container.Services.BackupEngine.BackupDestinations;
 using Container.StaticData;
@@ -17,7 +19,7 @@ namespace Container.Views
 
         public void SetBackupDestinations(ReadOnlyCollection<IBackupDestination> backupDestinations)
         {
-            this.destinationsDataGridView.DataSource = backupDestinations;
+            this.destinationsDataGridView.DataSource = new BackupDestinationList(backupDestinations);
             this.destinationsDataGridView.ClearSelection();
         }
 
@@ -44,8 +46,11 @@ namespace Container.Views
 
             this.FormClosing += (o, e) =>
             {
-                e.Cancel = true;
-                this.Hide();
+                if (!this.Modal)
+                {
+                    e.Cancel = true;
+                    this.Hide();
+                }
             };
 
             this.removeButton.Click += (o, e) =>
@@ -136,6 +141,28 @@ namespace Container.Views
                 components.Dispose();
             }
             base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Gives the grid the columns of IBackupDestination itself; Mono otherwise takes them from the
+        /// first item's class and fails on a destination of another type.
+        /// </summary>
+        private class BackupDestinationList : List<IBackupDestination>, ITypedList
+        {
+            public BackupDestinationList(IEnumerable<IBackupDestination> backupDestinations)
+                : base(backupDestinations)
+            {
+            }
+
+            public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+            {
+                return TypeDescriptor.GetProperties(typeof(IBackupDestination));
+            }
+
+            public string GetListName(PropertyDescriptor[] listAccessors)
+            {
+                return typeof(IBackupDestination).Name;
+            }
         }
 
         #region Windows Form Designer generated code

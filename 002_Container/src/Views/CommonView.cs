@@ -19,10 +19,11 @@ namespace Container.Views
             this.Initialized = false;
             this.ForceClose = false;
 
-            // Closing by the title bar or Close() only hides the form unless ForceClose is true.
+            // Closing by the title bar or Close() only hides a modeless form unless ForceClose is
+            // true; a modal one really closes, which ends ShowDialog and keeps the instance.
             this.FormClosing += (object o, FormClosingEventArgs e) =>
             {
-                if (!ForceClose)
+                if (!ForceClose && !this.Modal)
                 {
                     e.Cancel = true;
                     this.Hide();

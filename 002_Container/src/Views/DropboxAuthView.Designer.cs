@@ -81,14 +81,14 @@ namespace Container.Views
             cancelButton.Text = staticData.Texts.CancelButton;
             this.cancelButton.Click += (o, e) =>
             {
-                this.Hide();
+                this.Close();
                 this.webBrowser.Navigate(AboutBlank);
                 AuthCompleted?.Invoke(string.Empty);
             };
 
             this.okButton.Click += (o, e) =>
             {
-                this.Hide();
+                this.Close();
                 this.webBrowser.Navigate(AboutBlank);
                 AuthCompleted?.Invoke(accessToken);
             };

@@ -101,8 +101,8 @@ namespace Container.HelpControl.Feedback
 
         public void CloseView()
         {
-            // Goes through CommonView's FormClosing handler, which cancels and hides unless
-            // ForceClose is set.
+            // Goes through CommonView's FormClosing handler, which ends the modal dialog and
+            // keeps the instance.
             this.Close();
         }
 

@@ -97,7 +97,7 @@ namespace Container.HelpControl.InputLicense
 
         public void CloseView()
         {
-            // CommonView hides the form instead of closing it, which ends ShowDialog.
+            // CommonView lets a modal form close, which ends ShowDialog and keeps the instance.
             this.Close();
         }
 
