@@ -18,6 +18,10 @@ namespace Container
 			// An empty link area keeps the text added by AddText from acting as a link until
 			// SetLink is called.
 			this.messageLabel.LinkArea = new LinkArea(0, 0);
+			// Hidden until it gets text: Mono's LinkLabel throws on every mouse move while its text
+			// is empty, and the unhandled exception makes Mono call Application.Exit, which hides
+			// the main form.
+			this.messageLabel.Visible = false;
 		}
 
 		/// <summary>
@@ -36,6 +40,7 @@ namespace Container
 		public void AddText(string text)
 		{
 			this.messageLabel.Text += text;
+			this.messageLabel.Visible = true;
 		}
 
 		/// <summary>
@@ -49,6 +54,7 @@ namespace Container
 			// the last link is kept for clicking.
 			this.messageLabel.LinkArea = new LinkArea(this.messageLabel.Text.Length, link.Length);
 			this.messageLabel.Text += link;
+			this.messageLabel.Visible = true;
 			this.link = link;
 		}
 
