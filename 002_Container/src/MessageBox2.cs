@@ -40,7 +40,7 @@ namespace Container
 		public void AddText(string text)
 		{
 			this.messageLabel.Text += text;
-			this.messageLabel.Visible = true;
+			this.messageLabel.Visible = this.messageLabel.Text.Length > 0;
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Container
 			// the last link is kept for clicking.
 			this.messageLabel.LinkArea = new LinkArea(this.messageLabel.Text.Length, link.Length);
 			this.messageLabel.Text += link;
-			this.messageLabel.Visible = true;
+			this.messageLabel.Visible = this.messageLabel.Text.Length > 0;
 			this.link = link;
 		}
 

@@ -21,8 +21,6 @@ namespace TalraRex.Tests
     /// </summary>
     public class SlackTests : IDisposable
     {
-        private readonly string stubs;
-
         private readonly string workDirectory;
 
         private readonly string browserLog;
@@ -33,43 +31,23 @@ namespace TalraRex.Tests
 
         public SlackTests()
         {
-            this.stubs = Path.GetDirectoryName(new Uri(typeof(SlackTests).Assembly.CodeBase).LocalPath);
-            while (!File.Exists(Path.Combine(this.stubs, "stubs", "slack_standin.py")))
-            {
-                this.stubs = Path.GetDirectoryName(this.stubs.TrimEnd(Path.DirectorySeparatorChar));
-            }
-
-            this.stubs = Path.Combine(this.stubs, "stubs");
-            string dataFile = Path.Combine(this.stubs, "slack_workspace.json");
+            string dataFile = Path.Combine(StandIns.Stubs, "slack_workspace.json");
             this.workspace = JObject.Parse(File.ReadAllText(dataFile));
 
             this.workDirectory = Path.Combine(Path.GetTempPath(), "slacktests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(this.workDirectory);
             this.browserLog = Path.Combine(this.workDirectory, "browser.log");
 
-            this.standIn = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(this.stubs, "slack_standin.py") + "\" \"" + dataFile + "\" 0")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            });
-            this.standIn.BeginErrorReadLine();
+            string listening;
+            this.standIn = StandIns.StartServer("slack_standin.py", out listening, dataFile, "0");
             // "listening on http://localhost:PORT"
-            string slackUrl = this.standIn.StandardOutput.ReadLine().Split(' ').Last();
-
-            Environment.SetEnvironmentVariable("SLACK_URL", slackUrl);
-            Environment.SetEnvironmentVariable("STANDIN_BROWSER_LOG", this.browserLog);
-            string browser = Path.Combine(this.stubs, "browser");
-            string path = Environment.GetEnvironmentVariable("PATH");
-            if (!path.StartsWith(browser + Path.PathSeparator))
-            {
-                Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + path);
-            }
+            Environment.SetEnvironmentVariable("SLACK_URL", listening.Split(' ').Last());
+            StandIns.UseBrowser(this.browserLog);
         }
 
         public void Dispose()
         {
-            this.standIn.Kill();
+            StandIns.Stop(this.standIn);
             Directory.Delete(this.workDirectory, true);
         }
 
@@ -78,7 +56,7 @@ namespace TalraRex.Tests
         {
             TalraRexConfigProps config = await this.RunBackupAsync(string.Empty);
 
-            Assert.Single(this.BrowserOpened());
+            Assert.Single(StandIns.Opened(this.browserLog));
             Assert.StartsWith("xoxp-", config.AccessToken);
 
             string zip = Assert.Single(Directory.GetFileSystemEntries(Path.Combine(this.workDirectory, "first")));
@@ -96,7 +74,7 @@ namespace TalraRex.Tests
         {
             TalraRexConfigProps config = await this.RunBackupAsync("xoxp-standin-saved");
 
-            Assert.Empty(this.BrowserOpened());
+            Assert.Empty(StandIns.Opened(this.browserLog));
             Assert.Equal("xoxp-standin-saved", config.AccessToken);
             Assert.Single(Directory.GetFiles(Path.Combine(this.workDirectory, "first"), "Acme_*.zip"));
         }
@@ -106,7 +84,7 @@ namespace TalraRex.Tests
         {
             TalraRexConfigProps config = await this.RunBackupAsync("xoxp-standin-no-im-history");
 
-            Assert.Single(this.BrowserOpened());
+            Assert.Single(StandIns.Opened(this.browserLog));
             Assert.StartsWith("xoxp-", config.AccessToken);
             Assert.NotEqual("xoxp-standin-no-im-history", config.AccessToken);
             this.AssertZipHoldsWorkspace(Assert.Single(Directory.GetFiles(Path.Combine(this.workDirectory, "first"), "*.zip")));
@@ -131,11 +109,6 @@ namespace TalraRex.Tests
             await engine.RunBackupAsync();
 
             return config;
-        }
-
-        private string[] BrowserOpened()
-        {
-            return File.Exists(this.browserLog) ? File.ReadAllLines(this.browserLog) : new string[0];
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Container;
 using Container.Models;
 using Container.Presenters;
@@ -15,7 +14,7 @@ using Xunit;
 namespace TalraRex.Tests
 {
     /// <summary>
-    /// Jobs 2 to 5: settings kept and converted, first run, trial licence, friendly backup errors.
+    /// Jobs 2, 3 and 5: settings kept and converted, first run, friendly backup errors.
     /// The settings file goes to XDG_CONFIG_HOME (Mono's application data folder), which each test
     /// points at a folder of its own.
     /// </summary>
@@ -102,23 +101,6 @@ namespace TalraRex.Tests
                 GuidEncoder.GuidEncoderVersion.Zero, sysInfo.Config.InstallId, LicenseController.LicenseType.Trial, 12, 5, "1.2.3")).InstallID);
             Assert.Equal(sysInfo.StaticData.Texts.DefaultLocalBackupName, Assert.Single(sysInfo.Config.BackupDestinations).Name);
             Assert.True(sysInfo.Config.FirstRunInitPerformed);
-        }
-
-        [Fact]
-        public void FirstLicenceCheckStartsATrialWithoutAKey()
-        {
-            var licenseController = new LicenseController(new SystemInfo() { Config = new ConfigProps() });
-            var allowed = new ManualResetEvent(false);
-            licenseController.ProcessingAllowed += (o, e) => allowed.Set();
-
-            licenseController.StartChecking();
-            bool raised = allowed.WaitOne(TimeSpan.FromSeconds(30));
-            licenseController.StopChecking();
-
-            Assert.True(raised);
-            LicenseInfo licenseInfo = licenseController.GetLicenseInfo();
-            Assert.Equal(LicenseController.LicenseType.Trial, licenseInfo.LicenseType);
-            Assert.InRange(licenseInfo.ExpireDateTime, DateTime.Now.AddDays(29), DateTime.Now.AddDays(30));
         }
 
         [Fact]

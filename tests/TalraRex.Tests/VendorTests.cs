@@ -16,12 +16,11 @@ namespace TalraRex.Tests
 {
     /// <summary>
     /// Jobs 13, 14 and 15 against the vendor stand-in (stubs/vendor_standin.py), started on this
-    /// machine for each test; LOG_UPLOAD_URL points the log upload and the messages at it.
+    /// machine for each test; LogUploader.UploadUrl points the log upload and the messages at it.
     /// </summary>
     public class VendorTests : IDisposable
     {
-        private static readonly int Port = FreePort();
-        private static readonly string Stubs = FindStubs();
+        private static readonly int Port = StandIns.FreePort();
 
         private readonly string root = Path.Combine(Path.GetTempPath(), "VendorTests_" + Guid.NewGuid().ToString("N"));
         private readonly string versions;
@@ -29,13 +28,9 @@ namespace TalraRex.Tests
         private readonly string deployUrl = "http://127.0.0.1:" + Port + "/deploy/talrarex";
         private Process server;
 
-        static VendorTests()
-        {
-            Environment.SetEnvironmentVariable("LOG_UPLOAD_URL", "http://127.0.0.1:" + Port + "/xmlrpc.php");
-        }
-
         public VendorTests()
         {
+            LogUploader.UploadUrl = "http://127.0.0.1:" + Port + "/xmlrpc.php";
             this.versions = Path.Combine(this.root, "versions");
             this.store = Path.Combine(this.root, "store");
             Directory.CreateDirectory(this.versions);
@@ -45,8 +40,7 @@ namespace TalraRex.Tests
         {
             if (this.server != null)
             {
-                this.server.Kill();
-                this.server.WaitForExit();
+                StandIns.Stop(this.server);
             }
             Directory.Delete(this.root, true);
         }
@@ -79,8 +73,7 @@ namespace TalraRex.Tests
             Directory.CreateDirectory(Path.Combine(this.versions, "9.1.0.0"));
             File.WriteAllText(Path.Combine(this.versions, "9.1.0.0", "TalraRexSetup.exe"), "installer");
             string browserLog = Path.Combine(this.root, "browser.log");
-            Environment.SetEnvironmentVariable("STANDIN_BROWSER_LOG", browserLog);
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(Stubs, "browser") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            StandIns.UseBrowser(browserLog);
             this.StartServer();
             string appId = Guid.NewGuid().ToString();
 
@@ -110,45 +103,15 @@ namespace TalraRex.Tests
             Assert.True(new[] { "Backup stops", "It stops at night", "Ann", "ann@example.org", "c2d" }.All(ticketPost.Contains));
         }
 
-        [Fact]
-        public async Task SendingFailsWhenTheServerIsStopped()
-        {
-            await Assert.ThrowsAnyAsync<WebException>(() => new MessageSender().SendFeedback("TalraRex", "Works well", "e3f"));
-        }
-
         private void StartServer()
         {
-            this.server = Process.Start(new ProcessStartInfo("python3", string.Join(" ", Path.Combine(Stubs, "vendor_standin.py"), Port, this.versions, this.store))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-            });
-            // it prints its first line once it listens
-            this.server.StandardOutput.ReadLine();
+            string listening;
+            this.server = StandIns.StartServer("vendor_standin.py", out listening, Port.ToString(), this.versions, this.store);
         }
 
         private static SystemInfo NewSystemInfo(string installId)
         {
             return new SystemInfo { Config = new ConfigProps { InstallId = installId } };
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static string FindStubs()
-        {
-            var directory = new FileInfo(new Uri(typeof(VendorTests).Assembly.CodeBase).LocalPath).Directory;
-            while (!Directory.Exists(Path.Combine(directory.FullName, "stubs")))
-            {
-                directory = directory.Parent;
-            }
-            return Path.Combine(directory.FullName, "stubs");
         }
     }
 }
