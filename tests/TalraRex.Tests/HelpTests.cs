@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Container;
 using Container.HelpControl;
 using Container.HelpControl.Feedback;
@@ -98,6 +99,21 @@ namespace TalraRex.Tests
             new CreateSupportTicketPresenter(new CreateSupportTicketModel("TalraRex", null, new SystemInfo { Config = new ConfigProps(), ContactSupportLink = "support-link" }), view);
 
             Assert.Equal("support-link", await SendToClosedPort(view.PressSend, view.FailureLink.Task));
+        }
+
+        [Fact]
+        public void ClosingAMessageLeavesTheWindowBehindItEnabled()
+        {
+            var owner = new Form();
+            owner.Show();
+            var message = new MessageBox2();
+            message.SetHeader("The license key is not valid.");
+            message.Shown += (o, e) => message.BeginInvoke(new Action(() => ((Button)message.Controls["okButton"]).PerformClick()));
+
+            message.ShowDialog(owner);
+
+            Assert.True(owner.Enabled);
+            owner.Dispose();
         }
 
         /// <summary>

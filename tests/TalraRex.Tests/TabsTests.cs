@@ -132,5 +132,26 @@ namespace TalraRex.Tests
             relative.Controls["localDestinationTextBox"].Text = "backup";
             Assert.False(relative.Controls["okButton"].Enabled);
         }
+
+        [Fact]
+        public void DestinationListShowsLocalAndDropboxRowsAndFollowsTheConfig()
+        {
+            var config = this.NewConfig();
+            config.BackupDestinations.Add(new DropboxBackupDestination("TalraRex_Storage", 2, BackupDestinationType.Dropbox, "Dropbox", "token", true));
+            // Joined as MainForm joins them.
+            var model = new BackupDestinationsModel(new ReadOnlyCollection<IBackupDestination>(config.BackupDestinations));
+            model.BackupDestinationRemovalRequired += d => config.BackupDestinations.Remove(d);
+            config.BackupDestinationsChanged += () => ((Container.Models.Interfaces.IBackupDestinationsModelIn)model).BackupDestinationsChanged(new ReadOnlyCollection<IBackupDestination>(config.BackupDestinations));
+            var view = new BackupDestinationsView("Remove {0}?", "Remove");
+            new BackupDestinationsPresenter(model, view, null);
+            view.Show();
+            Func<string[]> rows = () => view.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>()
+                .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.FormattedValue))).ToArray();
+
+            Assert.Equal(new[] { "Local|" + Path.Combine(this.dir, "local") + "|Local|True", "Dropbox|TalraRex_Storage|Dropbox|True" }, rows());
+            model.RemoveBackupDestination(config.BackupDestinations[0]);
+            Assert.Equal(new[] { "Dropbox|TalraRex_Storage|Dropbox|True" }, rows());
+            view.Dispose();
+        }
     }
 }
