@@ -59,6 +59,36 @@ namespace Container
 		}
 
 		/// <summary>
+		/// Shows a modal box with a header and a text.
+		/// </summary>
+		public static void ShowMessage(string headerText, string text, string caption)
+		{
+			using (MessageBox2 msBox = new MessageBox2())
+			{
+				msBox.SetHeader(headerText);
+				msBox.AddText(text);
+				msBox.Text = caption;
+				msBox.ShowDialog();
+			}
+		}
+
+		/// <summary>
+		/// Shows a modal box with a header and a text around a link.
+		/// </summary>
+		public static void ShowMessageWithLink(string headerText, string textBeforeLink, string link, string textAfterLink, string caption)
+		{
+			using (MessageBox2 msBox = new MessageBox2())
+			{
+				msBox.SetHeader(headerText);
+				msBox.Text = caption;
+				msBox.AddText(textBeforeLink);
+				msBox.SetLink(link);
+				msBox.AddText(textAfterLink);
+				msBox.ShowDialog();
+			}
+		}
+
+		/// <summary>
 		/// Handles ok button click
 		/// </summary>
 		/// <param name="sender">Object, which raised an event.</param>

@@ -103,12 +103,7 @@ namespace Container.HelpControl.InputLicense
 
         public void ShowError(string message)
         {
-            using (MessageBox2 msBox = new MessageBox2())
-            {
-                msBox.SetHeader(message);
-                msBox.Text = "Information";
-                msBox.ShowDialog();
-            }
+            MessageBox2.ShowMessage(message, string.Empty, "Information");
         }
 
         private void okButton_Click(object sender, EventArgs e)

@@ -211,26 +211,12 @@ namespace Container.HelpControl.SupportTicket
 
         public void ShowFailureSend(string headerText, string textBeforeLink, string onlineLink, string textAfterLink, string formCaption)
         {
-            using (MessageBox2 msBox = new MessageBox2())
-            {
-                msBox.SetHeader(headerText);
-                msBox.Text = formCaption;
-                msBox.AddText(textBeforeLink);
-                msBox.SetLink(onlineLink);
-                msBox.AddText(textAfterLink);
-                msBox.ShowDialog();
-            }
+            MessageBox2.ShowMessageWithLink(headerText, textBeforeLink, onlineLink, textAfterLink, formCaption);
         }
 
         public void ShowValidationError(string headerText, string validationMessage, string validationCaption)
         {
-            using (MessageBox2 msBox = new MessageBox2())
-            {
-                msBox.SetHeader(headerText);
-                msBox.AddText(validationMessage);
-                msBox.Text = validationCaption;
-                msBox.ShowDialog();
-            }
+            MessageBox2.ShowMessage(headerText, validationMessage, validationCaption);
         }
 
         /// <summary>
