@@ -21,10 +21,6 @@ namespace TalraRex.Tests
     /// </summary>
     public class HelpTests
     {
-        /// <summary>
-        /// The presenter is left out: it shows the entry assembly's version, which the test runner's
-        /// domain does not have.
-        /// </summary>
         [Fact]
         public void HelpModelKeepsTheTrialStartedByTheFirstCheck()
         {
