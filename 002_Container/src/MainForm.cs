@@ -399,6 +399,7 @@ namespace Container
 			this.allowClose = true;
             this.ForceClose = true;
             this.Close();
+            this.notifyIcon.Dispose();
 		}
 
 		/// <summary>
