@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Utils;
 
 namespace Container.HelpControl
 {
@@ -191,7 +192,7 @@ namespace Container.HelpControl
         /// </summary>
         public void SetLicenseText(string text)
         {
-            this.RunOnUIThread(() => this.licenseLabel.Text = text);
+            this.RunOnUiThread(() => this.licenseLabel.Text = text);
         }
 
         public void SetOnlineKBText(string text)
@@ -204,7 +205,7 @@ namespace Container.HelpControl
         /// </summary>
         public void SetLicenseValidity(bool isValid)
         {
-            this.RunOnUIThread(() => this.licenseLabel.ForeColor = isValid ? SystemColors.ControlText : Color.Red);
+            this.RunOnUiThread(() => this.licenseLabel.ForeColor = isValid ? SystemColors.ControlText : Color.Red);
         }
 
         public void SetLogo(Bitmap bitmap)
@@ -215,18 +216,6 @@ namespace Container.HelpControl
         public void SetInputLicenseKeyButtonText(string text)
         {
             this.inputLicenseButton.Text = text;
-        }
-
-        private void RunOnUIThread(Action action)
-        {
-            if (this.InvokeRequired)
-            {
-                this.BeginInvoke(action);
-            }
-            else
-            {
-                action();
-            }
         }
 
         /// <summary>

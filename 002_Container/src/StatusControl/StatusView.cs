@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Utils;
 
 namespace Container.StatusControl
 {
@@ -77,21 +78,6 @@ namespace Container.StatusControl
         public void SetButtonEnabled(bool enabled)
         {
             this.RunOnUiThread(() => this.runNowButton.Enabled = enabled);
-        }
-
-        /// <summary>
-        /// Runs the action at once on the UI thread, or posts it there from any other thread.
-        /// </summary>
-        private void RunOnUiThread(Action action)
-        {
-            if (this.InvokeRequired)
-            {
-                this.BeginInvoke(action);
-            }
-            else
-            {
-                action();
-            }
         }
 
         protected override void Dispose(bool disposing)
