@@ -59,11 +59,8 @@ namespace TalraRex
             var teamName = await this.GetTeamNameAsync(client);
             Logger.Trace("BackupController.DoAsync: teamName: {0}", teamName);
 
-            // Assumes the first configured destination is a LocalBackupDestination. With any other
-            // type the cast gives null and reading FullPath throws.
             string backupDirectory =
-                (this.configProps.BackupDestinations.First() as Container.Services.BackupEngine.BackupDestinations.LocalBackupDestination)
-                .FullPath;
+                this.ReferenceLocalBackupDestination.FullPath;
 
             string exportDirectory =
                 this.PrepareExportDirectory(

@@ -90,19 +90,32 @@ namespace TalraRex.Tests
             this.AssertZipHoldsWorkspace(Assert.Single(Directory.GetFiles(Path.Combine(this.workDirectory, "first"), "*.zip")));
         }
 
+        [Fact]
+        public async Task BackupWithOnlyADropboxDestinationEndsWithTheZipInDropbox()
+        {
+            string dropboxFolder = Path.Combine(this.workDirectory, "dropbox");
+            Environment.SetEnvironmentVariable("DROPBOX_STANDIN_DIR", dropboxFolder);
+
+            await this.RunBackupAsync("xoxp-standin-saved", new DropboxBackupDestination("TalraRex_Storage", 1, BackupDestinationType.Dropbox, "Dropbox", "token", true));
+
+            this.AssertZipHoldsWorkspace(Assert.Single(Directory.GetFiles(Path.Combine(dropboxFolder, "TalraRex_Storage"), "acme_*.zip")));
+            Assert.False(Directory.Exists(Path.Combine(this.workDirectory, "temp")), "the temporary local folder is removed");
+        }
+
         /// <summary>
-        /// One backup run with two local destinations, "first" and "second", in the work folder.
+        /// One backup run with the given destinations, by default two local ones, "first" and
+        /// "second", in the work folder.
         /// </summary>
-        private async Task<TalraRexConfigProps> RunBackupAsync(string savedToken)
+        private async Task<TalraRexConfigProps> RunBackupAsync(string savedToken, params IBackupDestination[] destinations)
         {
             var config = new TalraRexConfigProps();
             config.AccessToken = savedToken;
             config.BackupPeriod = TimeSpan.FromDays(1);
-            config.BackupDestinations = new ObservableCollection<IBackupDestination>
+            config.BackupDestinations = new ObservableCollection<IBackupDestination>(destinations.Length > 0 ? destinations : new IBackupDestination[]
             {
                 new LocalBackupDestination(1, Path.Combine(this.workDirectory, "first"), "first", true),
                 new LocalBackupDestination(2, Path.Combine(this.workDirectory, "second"), "second", true),
-            };
+            });
 
             var engine = new SlackBackupEngine(null, config, Path.Combine(this.workDirectory, "temp"));
             engine.SetStatusModel(new StatusModel(engine, config));

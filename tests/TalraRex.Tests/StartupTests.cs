@@ -56,6 +56,10 @@ namespace TalraRex.Tests
             Assert.Equal("token", third.AccessToken);
             Assert.Equal(Path.Combine(this.root, "b"), ((LocalBackupDestination)third.BackupDestinations[0]).FullPath);
             Assert.Equal("t", ((DropboxBackupDestination)third.BackupDestinations[1]).AccessToken);
+
+            // Unticking Enabled in the destination list is saved too.
+            third.BackupDestinations[0].Enabled = false;
+            Assert.False(ConfigCreator.CreateConfigProps(typeof(TalraRexConfigProps)).BackupDestinations[0].Enabled);
         }
 
         [Fact]

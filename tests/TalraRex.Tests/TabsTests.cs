@@ -101,6 +101,21 @@ namespace TalraRex.Tests
         }
 
         [Fact]
+        public async Task StatusStaysStoppedWhenABackupEndsAfterTheLicenceStoppedBackups()
+        {
+            var config = this.NewConfig();
+            var engine = new OneFileEngine(config, Path.Combine(this.dir, "tmp"), null);
+            var model = new StatusModel(engine, config);
+            engine.SetStatusModel(model);
+            engine.BackupStarted += (o, e) => engine.StopBackupOperationsDueInvalidLicense("Backup is not performed");
+
+            await engine.RunBackupAsync();
+
+            Assert.Equal("Stopped: Backup is not performed", model.SystemStatus.Text);
+            Assert.Equal(100L, config.BackedBytesOnTheLastRun);
+        }
+
+        [Fact]
         public void SettingsTabShowsSavedPeriodAndSavesNewChoice()
         {
             var config = this.NewConfig();
@@ -126,6 +141,8 @@ namespace TalraRex.Tests
             Assert.False(ok.Enabled);
             view.Controls["backupDestinationNameTextBox"].Text = "Local";
             Assert.True(ok.Enabled);
+            view.Controls["backupDestinationNameTextBox"].Text = string.Empty;
+            Assert.False(ok.Enabled);
 
             var relative = new AddLocalBackupDestinationView();
             relative.Controls["backupDestinationNameTextBox"].Text = "Local";

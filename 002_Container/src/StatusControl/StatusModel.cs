@@ -21,6 +21,10 @@ namespace Container.StatusControl
         /// The last friendly error; a stop keeps it as its reason.
         /// </summary>
         private string lastErrorMessage = string.Empty;
+        /// <summary>
+        /// Set by BackupSystemStopped, cleared by BackupSystemStarted.
+        /// </summary>
+        private bool stopped = false;
 
         public StatusModel(BackupEngine backupEngine, IConfigProps config)
         {
@@ -118,12 +122,14 @@ namespace Container.StatusControl
 
         private void backupEngine_BackupSystemStarted(object sender, EventArgs e)
         {
+            this.stopped = false;
             this.lastErrorMessage = string.Empty;
             this.SetSystemStatus(SystemStatusText.SystemStatus.Running);
         }
 
         private void backupEngine_BackupSystemStopped(object sender, EventArgs e)
         {
+            this.stopped = true;
             this.SetSystemStatus(SystemStatusText.SystemStatus.Stopped);
         }
 
@@ -138,22 +144,33 @@ namespace Container.StatusControl
             Logger.Trace("StatusModel.backupEngine_BackupCompletedSuccessfully: {0} bytes", e.BackedBytesOnTheLastRun);
             this.config.BackedBytesOnTheLastRun = e.BackedBytesOnTheLastRun;
             this.config.TotalBytesCompleted = this.TotalBytesCompleted + e.BackedBytesOnTheLastRun;
-            this.lastErrorMessage = string.Empty;
             this.BackupInProgress = false;
+            if (!this.stopped)
+            {
+                this.lastErrorMessage = string.Empty;
+            }
+
             this.SetSystemStatus(SystemStatusText.SystemStatus.Running);
         }
 
         private void backupEngine_ErrorOccured(object sender, ErrorEventArgs2 e)
         {
             Logger.Trace("StatusModel.backupEngine_ErrorOccured: {0}", e.FriendlyMessage);
-            this.lastErrorMessage = e.FriendlyMessage;
             this.BackupInProgress = false;
+            if (!this.stopped)
+            {
+                this.lastErrorMessage = e.FriendlyMessage;
+            }
+
             this.SetSystemStatus(SystemStatusText.SystemStatus.Error);
         }
 
+        /// <summary>
+        /// After the engine stopped backups, the status stays Stopped until it starts them again.
+        /// </summary>
         private void SetSystemStatus(SystemStatusText.SystemStatus status)
         {
-            this.SystemStatus = new SystemStatusText(status, this.lastErrorMessage);
+            this.SystemStatus = new SystemStatusText(this.stopped ? SystemStatusText.SystemStatus.Stopped : status, this.lastErrorMessage);
             this.RaiseChanged();
         }
 

@@ -90,13 +90,11 @@ namespace Container.Views
 
         private void TextBox_TextChanged(object sender, System.EventArgs e)
         {
-            if (!string.IsNullOrEmpty(localDestinationTextBox.Text) && Path.IsPathRooted(localDestinationTextBox.Text)
-                && !string.IsNullOrEmpty(backupDestinationNameTextBox.Text))
-            {
-                this.testNowButton.Enabled = true;
-                this.okButton.Enabled = true;
-                this.verifyAccessCheckBox.Enabled = true;
-            }
+            bool enabled = !string.IsNullOrEmpty(localDestinationTextBox.Text) && Path.IsPathRooted(localDestinationTextBox.Text)
+                && !string.IsNullOrEmpty(backupDestinationNameTextBox.Text);
+            this.testNowButton.Enabled = enabled;
+            this.okButton.Enabled = enabled;
+            this.verifyAccessCheckBox.Enabled = enabled;
         }
 
         /// <summary>

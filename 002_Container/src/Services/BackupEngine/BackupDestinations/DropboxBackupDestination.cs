@@ -15,8 +15,6 @@ namespace Container.Services.BackupEngine.BackupDestinations
     [DataContract(Namespace = "")]
     public class DropboxBackupDestination : BackupDestination
     {
-        public override event PropertyChangedEventHandler PropertyChanged;
-
         #region public properties
 
         #region json properties

@@ -11,8 +11,6 @@ namespace Container.Services.BackupEngine.BackupDestinations
     [DataContract(Namespace = "")]
     public class LocalBackupDestination : BackupDestination
     {
-        public override event PropertyChangedEventHandler PropertyChanged;
-
         #region public properties
 
         #region json properties
