@@ -89,8 +89,9 @@ namespace Container
                     (sysInfo.FirstRunner ?? new FirstRunner(sysInfo.Config, sysInfo.StaticData)).Run().Wait();
                 }
 
-                // Hooked before MainForm's constructor starts the checking. Both events are raised
-                // on the licence thread, so the engine's loop starts there.
+                // Hooked before MainForm's constructor starts the checking. The checks raise both
+                // events on the licence thread; a key entered in the licence dialog raises
+                // ProcessingAllowed on the UI thread. The engine's loop starts on that thread.
                 var licenseController = new LicenseController(sysInfo);
                 licenseController.ProcessingAllowed += (o, e) => sysInfo.BackupController.StartBackupOperationsAsync();
                 licenseController.ProcessingDisallowed += (o, e) => sysInfo.BackupController.StopBackupOperationsDueInvalidLicense(sysInfo.LicenseExpiredActionMessage);

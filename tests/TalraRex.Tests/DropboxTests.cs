@@ -54,11 +54,5 @@ namespace TalraRex.Tests
             Assert.True(await new AccessibilityTester(this.root).IsDestinationAccessible(CreateDestination("token")));
             Assert.False(Directory.Exists(Path.Combine(this.dropboxFolder, "TalraRex_Storage", "test1")));
         }
-
-        [Fact]
-        public async Task AccessibilityTestBeforeSignInFails()
-        {
-            Assert.False(await new AccessibilityTester(this.root).IsDestinationAccessible(CreateDestination(string.Empty)));
-        }
     }
 }

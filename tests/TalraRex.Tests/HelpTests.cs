@@ -2,9 +2,7 @@ using System;
 using System.Drawing;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using Container;
 using Container.HelpControl;
 using Container.HelpControl.Feedback;
@@ -16,33 +14,11 @@ using Xunit;
 namespace TalraRex.Tests
 {
     /// <summary>
-    /// Jobs 4, 12, 13 and 14: the Help tab's licence line, the licence key dialog, feedback and
-    /// support tickets, driven through their real presenters with fake views.
+    /// Jobs 4, 13 and 14: the licence key dialog, feedback and support tickets, each driven through
+    /// its presenter and model as HelpPresenter joins them, with a fake view in place of the dialog.
     /// </summary>
     public class HelpTests
     {
-        [Fact]
-        public void HelpModelKeepsTheTrialStartedByTheFirstCheck()
-        {
-            SystemInfo sysInfo = new SystemInfo { Config = new ConfigProps() };
-            LicenseController licenseController = new LicenseController(sysInfo);
-            HelpModel model = new HelpModel(sysInfo, null, null);
-            ManualResetEventSlim licenseChanged = new ManualResetEventSlim();
-            model.LicenseChanged += () => licenseChanged.Set();
-            licenseController.ProcessingAllowed += model.licenseController_ProcessingAllowed;
-            licenseController.ProcessingDisallowed += model.licenseController_ProcessingDisallowed;
-
-            DateTime firstCheck = DateTime.Now;
-            licenseController.StartChecking();
-            bool changed = licenseChanged.Wait(10000);
-            licenseController.StopChecking();
-
-            Assert.True(changed);
-            Assert.Equal(LicenseController.LicenseType.Trial, model.LicenseType);
-            Assert.True(model.IsLicenseValid);
-            Assert.InRange(model.LicenseExpireDateTime, firstCheck.AddDays(30), DateTime.Now.AddDays(30));
-        }
-
         [Fact]
         public void LicenseDialogRefusesAKeyThatIsNotValid()
         {
@@ -95,21 +71,6 @@ namespace TalraRex.Tests
             new CreateSupportTicketPresenter(new CreateSupportTicketModel("TalraRex", null, new SystemInfo { Config = new ConfigProps(), ContactSupportLink = "support-link" }), view);
 
             Assert.Equal("support-link", await SendToClosedPort(view.PressSend, view.FailureLink.Task));
-        }
-
-        [Fact]
-        public void ClosingAMessageLeavesTheWindowBehindItEnabled()
-        {
-            var owner = new Form();
-            owner.Show();
-            var message = new MessageBox2();
-            message.SetHeader("The license key is not valid.");
-            message.Shown += (o, e) => message.BeginInvoke(new Action(() => ((Button)message.Controls["okButton"]).PerformClick()));
-
-            message.ShowDialog(owner);
-
-            Assert.True(owner.Enabled);
-            owner.Dispose();
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ using Xunit;
 namespace TalraRex.Tests
 {
     /// <summary>
-    /// Jobs 1, 4, 5, 6 and 16 from the program's own start (Program.Main) in a home of its own,
+    /// Jobs 1, 4, 5, 6, 12 and 16 from the program's own start (Program.Main) in a home of its own,
     /// against the Slack stand-in and the stand-in browser.
     /// </summary>
     public class ProgramTests : IDisposable
@@ -64,6 +64,13 @@ namespace TalraRex.Tests
             string lastBackup = WaitFor(() => OnUi(form, () => Label(form, "lastBackupValueLabel")), t => t != "Never");
             Assert.NotEqual("Never", lastBackup);
             Assert.Equal("Running", OnUi(form, () => Label(form, "stateValueLabel")));
+
+            // The Help tab: copyright, website link, version, the trial's licence line, knowledge base link, logo.
+            Assert.Equal(
+                new[] { "TalraRex © Obladex", "www.vendor.example", "Version " + Assembly.GetEntryAssembly().GetName().Version,
+                    "License: Trial, valid until " + DateTime.Now.AddDays(30).ToShortDateString(), "Online knowledge base" },
+                OnUi(form, () => new[] { "copyrightLabel", "websiteLinkLabel", "versionLabel", "licenseLabel", "onlineKBLinkLabel" }.Select(n => Label(form, n)).ToArray()));
+            Assert.NotNull(OnUi(form, () => ((PictureBox)form.Controls.Find("logoPictureBox", true).Single()).Image));
 
             Assert.False(OnUi(form, () => { form.Close(); return form.Visible; }));
             Assert.True(OnUi(form, () => ShowFirstInstance(form)));

@@ -5,7 +5,7 @@ using System.IO;
 namespace Container.StaticData
 {
     /// <summary>
-    /// Constants shared by every product; the product hands in its texts.
+    /// Constants of the frame and the product's cloud-backup link; the product hands in its texts.
     /// </summary>
     public abstract class StaticData : IStaticData
     {

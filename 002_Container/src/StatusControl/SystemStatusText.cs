@@ -44,10 +44,5 @@ namespace Container.StatusControl
                 }
             }
         }
-
-        public override string ToString()
-        {
-            return this.Text;
-        }
     }
 }

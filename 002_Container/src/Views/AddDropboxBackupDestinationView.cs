@@ -120,8 +120,8 @@ namespace Container.Views
 
         public void ShowView(String defaultName)
         {
-            // The hidden form keeps earlier state, so the connect button and name are reset on
-            // every show.
+            // The instance keeps its state between shows, so the connect button and name are reset
+            // on every show.
             this.connectToDropboxButton.Text = this.texts.ConnectToDropboxButton;
             this.connectToDropboxButton.Enabled = true;
             this.backupDestinationNameTextBox.Text = defaultName;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Container.Views
 {
     /// <summary>
-    /// Base form that hides on close so instances can be shown again.
+    /// Base form: a modeless one hides on close so it can be shown again; a modal one closes.
     /// </summary>
     public class CommonView : Form, Interfaces.ICommonView
     {

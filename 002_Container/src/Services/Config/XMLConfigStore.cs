@@ -32,7 +32,7 @@ namespace Container.Services.Config
         /// <summary>
         /// Full name of the settings file.
         /// </summary>
-        public string FileName { get; private set; }
+        private string FileName { get; set; }
 
         /// <summary>
         /// Returns null when no file has been saved yet.
