@@ -166,6 +166,19 @@ namespace TalraRex.Tests
                 .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.FormattedValue))).ToArray();
 
             Assert.Equal(new[] { "Local|" + Path.Combine(this.dir, "local") + "|Local|True", "Dropbox|TalraRex_Storage|Dropbox|True" }, rows());
+
+            // Unticking Enabled changes the destination and the config once.
+            int changes = 0;
+            config.PropertyChanged += (o, e) => changes++;
+            DataGridView grid = view.Controls.OfType<DataGridView>().Single();
+            grid.CurrentCell = grid.Rows[0].Cells["Enabled"];
+            grid.BeginEdit(false);
+            ((IDataGridViewEditingCell)grid.CurrentCell).EditingCellFormattedValue = false;
+            grid.NotifyCurrentCellDirty(true);
+            grid.EndEdit();
+            Assert.False(config.BackupDestinations[0].Enabled);
+            Assert.Equal(1, changes);
+
             model.RemoveBackupDestination(config.BackupDestinations[0]);
             Assert.Equal(new[] { "Dropbox|TalraRex_Storage|Dropbox|True" }, rows());
             view.Dispose();

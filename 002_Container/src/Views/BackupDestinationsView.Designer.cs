@@ -19,6 +19,13 @@ namespace Container.Views
 
         public void SetBackupDestinations(ReadOnlyCollection<IBackupDestination> backupDestinations)
         {
+            // A change committed by this grid's own edit is shown already; replacing the source
+            // inside that edit would end the edit again and commit the change once more.
+            if (this.destinationsDataGridView.IsCurrentCellInEditMode)
+            {
+                return;
+            }
+
             this.destinationsDataGridView.DataSource = new BackupDestinationList(backupDestinations);
             this.destinationsDataGridView.ClearSelection();
         }
