@@ -36,7 +36,8 @@ namespace TalraRex
         private List<User> users = new List<User>();
 
         /// <summary>
-        /// Upper limit on how long each wait for a Slack API callback lasts.
+        /// Upper limit on how long each wait for a Slack API callback, or for the sign-in in the
+        /// browser, lasts.
         /// </summary>
         private TimeSpan criticalWaitTime = TimeSpan.FromSeconds(120);
 
@@ -1315,9 +1316,9 @@ namespace TalraRex
                         httpListener.GetContextAsync();
 
                     Logger.Trace("BackupController.GetAuthInfoAsync: waiting for user input in browser");
-                    // WhenAny over a single task finishes only when that task finishes, so this
-                    // waits for the first request that reaches the listener.
-                    if (await Task.WhenAny(getContextTask) == getContextTask)
+                    // Waits for the first request that reaches the listener, at most
+                    // criticalWaitTime; after that the sign-in counts as never finished.
+                    if (await Task.WhenAny(getContextTask, Task.Delay(this.criticalWaitTime)) == getContextTask)
                     {
                         if (getContextTask.Status == TaskStatus.RanToCompletion)
                         {
@@ -1525,7 +1526,8 @@ namespace TalraRex
                 catch
                 {
                     // Start throws when the port cannot be bound, for example when it is already
-                    // taken. A fresh listener and port are then tried.
+                    // taken. The listener is closed, and a fresh listener and port are then tried.
+                    httpListener.Close();
                     continue;
                 }
 

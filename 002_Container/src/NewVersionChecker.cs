@@ -297,9 +297,10 @@ namespace Container
 						Logger.Trace("NewVersionCheck don't check: LastVersionCheckTime " + this.lastVersionCheckTime.ToString());
 					}
 
-					// nextRun moves forward whether or not a check ran. Between runs the thread
-					// wakes every 10 minutes, so a check can start up to 10 minutes late.
-					nextRun = DateTime.Now + this.versionCheckPeriod;
+					// nextRun moves forward whether or not a check ran: to one period after the last
+					// check while that is still ahead, else a period from now. Between runs the
+					// thread wakes every 10 minutes, so a check can start up to 10 minutes late.
+					nextRun = (this.lastVersionCheckTime + this.versionCheckPeriod > DateTime.Now ? this.lastVersionCheckTime : DateTime.Now) + this.versionCheckPeriod;
 					Logger.Trace("NewVersionCheck next version check at: " + nextRun);
 				}
 				else

@@ -7,6 +7,7 @@ namespace TalraRex.Tests
     using System.IO;
     using System.IO.Compression;
     using System.Linq;
+    using System.Reflection;
     using System.Threading.Tasks;
     using Container.Services.BackupEngine.BackupDestinations;
     using Container.StatusControl;
@@ -88,6 +89,27 @@ namespace TalraRex.Tests
             Assert.StartsWith("xoxp-", config.AccessToken);
             Assert.NotEqual("xoxp-standin-no-im-history", config.AccessToken);
             this.AssertZipHoldsWorkspace(Assert.Single(Directory.GetFiles(Path.Combine(this.workDirectory, "first"), "*.zip")));
+        }
+
+        [Fact]
+        public async Task SignInNeverFinishedInTheBrowserEndsTheRunWithTheCredentialsMessage()
+        {
+            // The stand-in browser only notes an address elsewhere, as a user who closes the page.
+            Environment.SetEnvironmentVariable("SLACK_URL", "http://slack.invalid");
+            var config = new TalraRexConfigProps { BackupPeriod = TimeSpan.FromDays(1) };
+            config.BackupDestinations = new ObservableCollection<IBackupDestination> { new LocalBackupDestination(1, Path.Combine(this.workDirectory, "first"), "first", true) };
+            var engine = new SlackBackupEngine(new CustomBackupExceptionDetector(), config, Path.Combine(this.workDirectory, "temp"));
+            // The engine's two-minute wait, shortened.
+            typeof(SlackBackupEngine).GetField("criticalWaitTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(engine, TimeSpan.FromSeconds(2));
+            var status = new StatusModel(engine, config);
+            engine.SetStatusModel(status);
+
+            Task run = engine.RunBackupAsync();
+
+            Assert.Same(run, await Task.WhenAny(run, Task.Delay(TimeSpan.FromSeconds(30))));
+            Assert.Single(StandIns.Opened(this.browserLog));
+            Assert.Equal("Error: Please input your credentials on opened web page.", status.SystemStatus.Text);
+            Assert.Empty(Directory.GetFiles(Path.Combine(this.workDirectory, "first")));
         }
 
         [Fact]

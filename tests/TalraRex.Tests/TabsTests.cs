@@ -116,6 +116,44 @@ namespace TalraRex.Tests
         }
 
         [Fact]
+        public async Task ScheduledBackupsRunAgainOnceTheLicenceAllowsThemAfterAStop()
+        {
+            var config = this.NewConfig();
+            config.NextBackupAt = DateTime.Now.AddDays(1);
+            var engine = new OneFileEngine(config, Path.Combine(this.dir, "tmp"), null);
+            engine.SetStatusModel(new StatusModel(engine, config));
+            Task allowed = engine.StartBackupOperationsAsync();
+            engine.StopBackupOperationsDueInvalidLicense("Backup is not performed");
+            await allowed;
+
+            config.NextBackupAt = DateTime.Now.AddSeconds(1);
+            Task allowedAgain = engine.StartBackupOperationsAsync();
+            for (int i = 0; i < 100 && config.LastBackupAt == null; i++)
+            {
+                await Task.Delay(100);
+            }
+
+            engine.StopBackupOperationsDueInvalidLicense("Backup is not performed");
+            await allowedAgain;
+            Assert.NotNull(config.LastBackupAt);
+        }
+
+        [Fact]
+        public async Task LocalDestinationCopiesAFileThatAnotherProgramHasOpen()
+        {
+            Directory.CreateDirectory(this.dir);
+            string source = Path.Combine(this.dir, "team.zip");
+            File.WriteAllBytes(source, new byte[] { 1, 2, 3 });
+
+            using (new FileStream(source, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                await new LocalBackupDestination(2, Path.Combine(this.dir, "second"), "second", true).PerformFileOperationAsync(source, "team.zip", DataSyncFileOperation.Create);
+            }
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(this.dir, "second", "team.zip")));
+        }
+
+        [Fact]
         public void SettingsTabShowsSavedPeriodAndSavesNewChoice()
         {
             var config = this.NewConfig();

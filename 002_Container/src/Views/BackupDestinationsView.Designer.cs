@@ -53,7 +53,7 @@ namespace Container.Views
 
             this.FormClosing += (o, e) =>
             {
-                if (!this.Modal)
+                if (!this.Modal && e.CloseReason == CloseReason.UserClosing)
                 {
                     e.Cancel = true;
                     this.Hide();

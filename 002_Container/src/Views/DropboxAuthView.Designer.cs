@@ -19,6 +19,7 @@ namespace Container.Views
         private string accessToken = string.Empty;
         private IStaticData staticData = null;
         private string welcomeMessageFileName = string.Empty;
+        private WebBrowserNavigatedEventHandler navigatedHandler = null;
 
         public event Action<String> AuthCompleted;
 
@@ -110,7 +111,9 @@ namespace Container.Views
             var authorizeUri = DropboxOAuth2Helper.GetAuthorizeUri(OAuthResponseType.Token,
                 this.apiKey, RedirectUri, oauth2State, forceReapprove: true, disableSignup: false);
 
-            this.webBrowser.Navigated += (o, args) =>
+            // The handler of the previous show is removed, so only this show's state is checked.
+            this.webBrowser.Navigated -= this.navigatedHandler;
+            this.navigatedHandler = (o, args) =>
             {
                 var url = args.Url.ToString();
                 if (!url.StartsWith(RedirectUri, StringComparison.OrdinalIgnoreCase))
@@ -136,11 +139,12 @@ namespace Container.Views
                     Logger.Error("DropboxAuthView.ShowView: exception: {0}", e.ToString());
                 }
             };
+            this.webBrowser.Navigated += this.navigatedHandler;
 
             Logger.Trace("DropboxAuthView.ShowView: navigate to authorize url: {0}", authorizeUri);
             this.webBrowser.Navigate(authorizeUri);
 
-            base.ShowView();
+            base.ShowView(isDialog);
         }
     }
 }

@@ -55,7 +55,9 @@ namespace Container.Services.BackupEngine
                 }
 
                 // The returned task completes only when the polling loop ends, which happens when
-                // the token is cancelled.
+                // the token is cancelled. A stop cancels its source for good, so each start takes
+                // a new one.
+                cancellationTokenSource = new CancellationTokenSource();
                 await ProcessDataAsync(cancellationTokenSource.Token);
             }
             else
@@ -218,6 +220,7 @@ namespace Container.Services.BackupEngine
 
                 DateTime currentBackupStartedAt = DateTime.Now;
                 DateTime nextBackupAt = DefaultDateTime.Value;
+                bool directoryCleanupAfterBackupIsNeeded = false;
 
                 try
                 {
@@ -234,8 +237,6 @@ namespace Container.Services.BackupEngine
                     // and the run is retried every errorAttemptTimeSpan.
                     if (configProps.BackupDestinations.Count > 0)
                     {
-                        bool directoryCleanupAfterBackupIsNeeded = false;
-
                         this.ReferenceLocalBackupDestination = GetReferenceLocalBackupDestination(out directoryCleanupAfterBackupIsNeeded);
                         if (!Directory.Exists(this.ReferenceLocalBackupDestination.FullPath))
                         {
@@ -309,6 +310,12 @@ namespace Container.Services.BackupEngine
 
                         Logger.Error("BackupControllerBase.RunBackupAsync {0}", ex.StackTrace);
                         Logger.Error("BackupControllerBase.RunBackupAsync {0}", ex.ToString());
+
+                        // A failed run leaves no files in the temporary reference folder either.
+                        if (directoryCleanupAfterBackupIsNeeded)
+                        {
+                            await DirectoryUtils.DeleteDirectoryNoThrowAsync(ReferenceLocalBackupDestination.FullPath);
+                        }
 
                         string friendlyErrorMessage = string.Empty;
                         if (backupExceptionTranslator.TryTranslate(ex, out friendlyErrorMessage))

@@ -111,7 +111,7 @@ namespace Container.Services.BackupEngine.BackupDestinations
         /// </summary>
         private async Task CopyFileAsync(string sourcePath, string destinationPath)
         {
-            using (Stream source = File.Open(sourcePath, FileMode.Open))
+            using (Stream source = File.Open(sourcePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 var directory = Path.GetDirectoryName(destinationPath);
                 if (!string.IsNullOrEmpty(directory))

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -30,9 +31,8 @@ namespace Container.Services.Config.Obsolete
         {
             get
             {
-                // Written with value.ToString() and read with DateTime.Parse, both using the
-                // current culture, so a file written under one culture may fail to parse under
-                // another.
+                // Written in the round-trip form, which DateTime.Parse reads under every
+                // culture; Parse still reads a value written in the current culture.
                 if (NextBackupAt_IsSet())
                 {
                     return DateTime.Parse(GetProp("NextBackupAt"));
@@ -46,7 +46,7 @@ namespace Container.Services.Config.Obsolete
             }
             set
             {
-                SetProp("NextBackupAt", value.ToString());
+                SetProp("NextBackupAt", value.ToString("o", CultureInfo.InvariantCulture));
             }
         }
 
@@ -59,8 +59,8 @@ namespace Container.Services.Config.Obsolete
         {
             get
             {
-                // Same current-culture round trip as NextBackupAt; a malformed value throws
-                // FormatException from Parse, not InvalidOperationException.
+                // Same round trip as NextBackupAt; a malformed value throws FormatException from
+                // Parse, not InvalidOperationException.
                 if (LastBackupAt_IsSet())
                 {
                     return DateTime.Parse(GetProp("LastBackupAt"));
@@ -72,7 +72,7 @@ namespace Container.Services.Config.Obsolete
             }
             set
             {
-                SetProp("LastBackupAt", value.ToString());
+                SetProp("LastBackupAt", value.ToString("o", CultureInfo.InvariantCulture));
             }
         }
 
@@ -152,7 +152,7 @@ namespace Container.Services.Config.Obsolete
             }
             set
             {
-                SetProp("LastVersionCheckTime", value.ToString());
+                SetProp("LastVersionCheckTime", value.ToString("o", CultureInfo.InvariantCulture));
             }
         }
 

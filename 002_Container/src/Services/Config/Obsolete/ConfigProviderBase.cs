@@ -58,12 +58,17 @@ namespace Container.Services.Config.Obsolete
         }
 
         /// <summary>
-        /// Reads without taking syncRoot, unlike GetProp.
+        /// Loads the file under syncRoot, like GetProp, so a save on another thread is not read
+        /// half written.
         /// </summary>
         protected List<string> GetProps(string name)
         {
             List<string> result = new List<string>();
-            XDocument doc = GetXDocForGetProp();
+            XDocument doc = null;
+            lock (syncRoot)
+            {
+                doc = GetXDocForGetProp();
+            }
 
             IEnumerable<XElement> elems = doc.Descendants(name);
             if (elems != null)
@@ -235,14 +240,15 @@ namespace Container.Services.Config.Obsolete
                 result = XDocument.Load(SettingsFileName);
             }
 
-            // A file with the wrong root triggers a rebuild, but the document returned is the one
-            // loaded before it, so the caller's SetProp still sees no root and logs an error.
+            // A file with the wrong root is rebuilt and loaded again, so the caller's SetProp
+            // finds the root.
             XElement element = result.Element(RootElementName);
             if (element == null)
             {
                 Logger.Warn("ConfigProvider.GetXDoc elem is null, reinit config");
                 DeleteSettingsFile();
                 Initialize();
+                result = XDocument.Load(SettingsFileName);
             }
             return result;
         }
